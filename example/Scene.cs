@@ -367,11 +367,12 @@ public class Scene
 
         var board = gm.TDTeamsBoard = Panel("TeamsBoard", game);
         gm.blueBarHolder = Ui("BlueBarHolder", board);
-        gm.blueBarHolder.transform.localPosition = new Vector3(0, 40, 0);
         gm.blueBar = Ui("BlueBar", gm.blueBarHolder);
         gm.TDBlueTeamScoreText = Label("BlueScore", gm.blueBarHolder);
         gm.TDBlueTeamKillText = Label("BlueKills", gm.blueBarHolder);
         gm.redBarHolder = Ui("RedBarHolder", board);
+        // swapTeamBars keeps red in its own slot when red leads, so red's slot is the top one.
+        gm.redBarHolder.transform.localPosition = new Vector3(0, 40, 0);
         gm.redBar = Ui("RedBar", gm.redBarHolder);
         gm.TDRedTeamScoreText = Label("RedScore", gm.redBarHolder);
         gm.TDRedTeamKillText = Label("RedKills", gm.redBarHolder);

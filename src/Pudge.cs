@@ -1072,6 +1072,8 @@ public class Pudge : MonoBehaviour
                     GameObject newPudge = PoolManager.Instance.Spawn("Pudges", pos, Quaternion.identity);
                     Brain newPudgeBrain = newPudge.GetComponent<Brain>();
                 }
+                else
+                    GameManager.Instance.startGame(gameObject, false);
             }
 
             else if (other.CompareTag("BigPiece"))
