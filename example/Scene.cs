@@ -687,7 +687,7 @@ public class Scene
 
     static string Path(Transform t)
     {
-        // The nearest named parent gives context, e.g. "ScoreLabel/Score".
-        return t.parent != null && t.parent.GetComponent<Text>() == null && t.parent.parent != null ? t.parent.name + "/" + t.name : t.name;
+        // The parent gives context, e.g. "Row1/Score".
+        return t.parent != null ? t.parent.name + "/" + t.name : t.name;
     }
 }
