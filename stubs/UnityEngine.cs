@@ -2019,9 +2019,11 @@ namespace UnityEngine
                     continue;
                 long key = a.serial < b.serial ? ((long)a.serial << 32) | (uint)b.serial : ((long)b.serial << 32) | (uint)a.serial;
                 int message = previousPairs.Contains(key) ? OnTriggerStay2D : OnTriggerEnter2D;
-                currentPairs.Add(key);
                 DeliverTrigger(a.m_GameObject, message, b);
                 DeliverTrigger(b.m_GameObject, message, a);
+                // A contact ends when either side is deactivated or disabled by the message (despawned on contact).
+                if (Live(a) && Live(b))
+                    currentPairs.Add(key);
             }
             (previousPairs, currentPairs) = (currentPairs, previousPairs);
             for (int i = 0; i < n; i++)
