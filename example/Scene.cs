@@ -21,12 +21,15 @@ public class Scene
 
     public GameManager gm;
     public GameObject player;
+    Hook playerHook;
     public SimpleJoystick joystick;
     public GameObject hookButton, boostButton;
     public readonly Dictionary<string, List<Button>> buttons = new Dictionary<string, List<Button>>();
     public readonly Dictionary<string, InputField> inputs = new Dictionary<string, InputField>();
     public readonly Dictionary<string, CoinPackStore> stores = new Dictionary<string, CoinPackStore>();
     readonly List<GameObject> panels = new List<GameObject>();
+    // The open ones among these take the touches meant for what is drawn before them.
+    List<GameObject> covers;
     readonly List<Text> texts = new List<Text>();
     Transform canvas;
 
@@ -138,6 +141,10 @@ public class Scene
         canvas = new GameObject("Canvas", typeof(RectTransform)).transform;
         BuildUi(canvas.gameObject);
         BuildWorld();
+        // Screens and panels that open over another one; the home, entry and game screens and the
+        // in-game boards cover nothing. The unlock panel is drawn last within the home screen.
+        covers = panels.Except(new[] { gm.entryScreen, gm.deadScreen, gm.gameScreen, gm.TDTeamsBoard, gm.scoreBoard }).ToList();
+        gm.TeamModeUnlockPanel.transform.SetAsLastSibling();
     }
 
     GameObject Blob(string name, bool isPlayer)
@@ -242,7 +249,9 @@ public class Scene
         pc.speedButton = boostButton.GetComponent<RectTransform>();
         pc.boostBarGlow = boostButton.transform.GetChild(0).GetComponent<RectTransform>();
         pc.boostBarCursor = boostButton.transform.GetChild(1).GetComponent<RectTransform>();
-        player.GetComponentInChildren<Hook>(true).buttonImage = hookButton.transform.GetChild(0).GetComponent<Image>();
+        // Read here: a thrown hook leaves the player's hierarchy.
+        playerHook = player.GetComponentInChildren<Hook>(true);
+        playerHook.buttonImage = hookButton.transform.GetChild(0).GetComponent<Image>();
         gm.playerSkin = player.transform.GetChild(3).gameObject;
         gm.hookSkin = player.transform.GetChild(2).GetChild(0).GetChild(0).gameObject;
         var coinsUp = Obj("CoinsUp", player, false);
@@ -305,7 +314,7 @@ public class Scene
         gm.startBiggerButton = Btn("startBigger", home, () => gm.ShowIncentivizedAd(0), Show(home, false));
         Btn("tutorial", home, () => gm.getTutorialScene(1), OpenTutorial);
         Btn("leaderboard", home, gm.getLeaderboard);
-        gm.facebookButton = Btn("like", home, gm.likeFacebook).gameObject;
+        gm.facebookButton = Btn("like", home, gm.likeFacebook, () => gm.setButtonPref(1)).gameObject;
         gm.twitterButton = Btn("follow", home, gm.postTwitter).gameObject;
         gm.rateButton = Btn("rate", home, gm.rateApp).gameObject;
         gm.rateButton.SetActive(false);
@@ -325,7 +334,7 @@ public class Scene
         var selector = Ui("GameModeSelection", home).AddComponent<GameModeSelection>();
         foreach (var (name, locked) in new[] { ("Classic", false), ("Team Deathmatch", true) })
         {
-            var mode = Ui(name, selector.gameObject, !locked).AddComponent<GameMode>();
+            var mode = Ui(name, selector.gameObject, false).AddComponent<GameMode>();
             mode.isLocked = locked;
             mode.Name = Label("ModeName", mode.gameObject, name);
             mode.lockImage = Ui("Lock", mode.gameObject).AddComponent<Image>();
@@ -497,6 +506,7 @@ public class Scene
             ("BestScore5000", "Score 5000", 0), ("Bat", "50000 coins", 0), ("Dog1", "5000 coins", 0), ("Dog2", "5000 coins", 0),
             ("Sabertooth", "10000 coins", 0), ("Beaver", "25000 coins", 0), ("Leprechaun", "50000 coins", 0), ("Bear", "30000 coins", 0),
             ("Cowboy", "30000 coins", 0), ("Ladybug", "25000 coins", 0), ("Fallout", "40000 coins", 0), ("Pirate", "40000 coins", 0),
+            // Bots wear skin 21 (Pudge.OnEnable), so the shop holds it too; nothing unlocks it for the player.
             ("FirstPlace", "Finish first", 0),
         };
         var controllers = new List<SkinController>();
@@ -518,6 +528,7 @@ public class Scene
             skin.equippedButton = Btn("unequip" + n, go, skin.unEquip).gameObject;
             skin.lockedPanel = Btn("locked" + n, go, skin.openAreYourSure).gameObject;
             skin.achivementText = Label("Achievement", skin.lockedPanel, skins[i].howToUnlock);
+            skin.defaultAchievementText = skins[i].howToUnlock;
             skin.areYouSure = Ui("AreYouSure", go, false);
             if (n >= 10 && n <= 20)
                 Btn("buy" + n, skin.areYouSure, () => gm.UnlockPremiumSkin(n));
@@ -548,7 +559,6 @@ public class Scene
         gm.ladybugSkin = S(18);
         gm.falloutSkin = S(19);
         gm.pirateSkin = S(20);
-        gm.firstPlaceAchievement = S(21);
         for (int i = 0; i < skins.Length - 1; i++)
             gm.skinColors.Add(Color.Lerp(new Color(0.9f, 0.3f, 0.3f), new Color(0.3f, 0.4f, 0.95f), i / (float)skins.Length));
         for (int i = 0; i < 8; i++)
@@ -602,7 +612,7 @@ public class Scene
             case "click":
                 if (arg == null || !buttons.TryGetValue(arg, out var list))
                     return Say("no button named '" + arg + "'");
-                var button = list.FirstOrDefault(b => b.gameObject.activeInHierarchy && b.interactable);
+                var button = list.FirstOrDefault(b => Reachable(b.gameObject) && b.interactable);
                 if (button == null)
                     return Say("button '" + arg + "' is not on the screen");
                 button.onClick.Invoke();
@@ -610,7 +620,7 @@ public class Scene
             case "type":
                 if (arg == null || !inputs.TryGetValue(arg, out var field))
                     return Say("no input field named '" + arg + "'");
-                if (!field.gameObject.activeInHierarchy)
+                if (!Reachable(field.gameObject))
                     return Say("input field '" + arg + "' is not on the screen");
                 field.text = parts.Length > 2 ? parts[2] : "";
                 return "";
@@ -619,13 +629,13 @@ public class Scene
                 if (xy.Length != 3 || !float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out var x)
                     || !float.TryParse(xy[2], NumberStyles.Float, CultureInfo.InvariantCulture, out var y))
                     return Say("usage: move X Y");
-                if (!joystick.gameObject.activeInHierarchy)
+                if (!Reachable(joystick.gameObject))
                     return Say("the joystick is not on the screen");
                 joystick.HorizintalAxis.Value = Mathf.Clamp(x, -1, 1);
                 joystick.VerticalAxis.Value = Mathf.Clamp(y, -1, 1);
                 return "";
             case "hook":
-                if (!hookButton.activeInHierarchy)
+                if (!Reachable(hookButton))
                     return Say("the hook button is not on the screen");
                 Pointer(hookButton, true);
                 EngineLoop.Step(Dt);
@@ -634,7 +644,7 @@ public class Scene
             case "boost":
                 if (arg != "on" && arg != "off")
                     return Say("usage: boost on|off");
-                if (!boostButton.activeInHierarchy)
+                if (!Reachable(boostButton))
                     return Say("the boost button is not on the screen");
                 Pointer(boostButton, arg == "on");
                 return "";
@@ -652,6 +662,22 @@ public class Scene
             default:
                 return Say("unknown command '" + parts[0] + "' (click, type, move, hook, boost, back, wait, show)");
         }
+    }
+
+    /// <summary>Whether a touch reaches the object: it is shown and no open covering panel is drawn after it.</summary>
+    bool Reachable(GameObject target)
+    {
+        var drawn = Drawn(canvas, new List<Transform>());
+        return target.activeInHierarchy && !covers.Any(p => p.activeInHierarchy && drawn.IndexOf(p.transform) > drawn.IndexOf(target.transform));
+    }
+
+    /// <summary>The canvas in drawing order: each object before its children, siblings in order.</summary>
+    static List<Transform> Drawn(Transform t, List<Transform> list)
+    {
+        list.Add(t);
+        for (int i = 0; i < t.childCount; i++)
+            Drawn(t.GetChild(i), list);
+        return list;
     }
 
     static void Pointer(GameObject target, bool down)
@@ -674,14 +700,14 @@ public class Scene
     {
         var sb = new StringBuilder();
         sb.AppendLine("screens: " + string.Join(", ", panels.Where(p => p.activeInHierarchy).Select(p => p.name)));
-        sb.AppendLine("buttons: " + string.Join(", ", buttons.Where(kv => kv.Value.Any(b => b.gameObject.activeInHierarchy)).Select(kv => kv.Key)));
+        sb.AppendLine("buttons: " + string.Join(", ", buttons.Where(kv => kv.Value.Any(b => Reachable(b.gameObject))).Select(kv => kv.Key)));
         foreach (var t in texts)
             if (t.gameObject.activeInHierarchy && t.enabled && !string.IsNullOrEmpty(t.text))
                 sb.AppendLine("  " + Path(t.transform) + ": " + t.text);
         var pudge = player.GetComponent<Pudge>();
         var pos = player.transform.position;
         sb.Append(string.Format(CultureInfo.InvariantCulture, "player '{0}': {1}, score {2}, hook size {3:0.00}, position ({4:0.0}, {5:0.0}), coins {6}",
-            player.name, player.activeInHierarchy ? "playing" : "not playing", pudge.score, player.GetComponentInChildren<Hook>(true).hookSize.x, pos.x, pos.y, ZPlayerPrefs.GetInt("Total Coins")));
+            player.name, player.activeInHierarchy ? "playing" : "not playing", pudge.score, playerHook.hookSize.x, pos.x, pos.y, ZPlayerPrefs.GetInt("Total Coins")));
         return sb.ToString();
     }
 

@@ -1561,6 +1561,7 @@ public class GameManager : MonoBehaviour
 
         sum = 0;
         quitted = true;
+        tdStarted = false;
         startedFirst = false;
         player.SetActive(false);
         scoreBoard.SetActive(false);
@@ -2215,7 +2216,7 @@ public class GameManager : MonoBehaviour
             hookCount = 0;
             hookCancelCount = 0;
 
-            if (playerRank <= 5)
+            if (playerRank <= 5 && !ratePanelShowed)
             {
                 if (!ratePanelShowed && gameMode == (int)GameConstants.GameModes.CLASSIC)
                 {

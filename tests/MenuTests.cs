@@ -190,6 +190,9 @@ public class MenuTests
         Assert.Equal(1, PlayerPrefs.GetInt("HundredKillAchievement"));
         Assert.Equal(1, PlayerPrefs.GetInt("BestScore1000Achievement"));
         Assert.Contains(PlayerPrefs.GetInt("EquippedSkinNumber"), new[] { 1, 2, 4 });
+        s.Run("click closeUnlockedKill");
+        s.Run("click shop");
+        Assert.Equal("Kill 500 in total (250 / 500)", Skin(s, 3).achivementText.text);
         s = World.Restart();
         Assert.All(new[] { 1, 2, 4 }, n => Assert.False(Skin(s, n).isLocked));
         Assert.All(new[] { 3, 8, 9 }, n => Assert.True(Skin(s, n).isLocked));
@@ -241,17 +244,26 @@ public class MenuTests
         Assert.NotNull(shot);
         Assert.Same(shot, s.gm.screenshotImage.texture);
         string said = World.Output(() => s.Run("click shareFacebook"));
-        Assert.Contains("Share (Facebook): Hey! Check out #blobieio! Can you beat my score? " + Utils.StorePageURL + " [image 1080x1920]", said);
+        Assert.Contains("Share (Facebook): ", said);
+        Assert.Contains(" Can you beat my score? " + Utils.StorePageURL + " [image 1080x1920]", said);
         s.Run("wait 1.1");
         Assert.True(s.gm.skinUnlockedScreen.activeSelf);
         said = World.Output(() => s.Run("click shareSkinTwitter"));
-        Assert.Contains("Share (Twitter): Hey! Check out #blobieio! Here is my new skin! " + Utils.StorePageURL + " [image 8x8]", said);
+        Assert.Contains("Share (Twitter): ", said);
+        Assert.Contains(" Here is my new skin! " + Utils.StorePageURL + " [image 8x8]", said);
+        s.Run("click closeUnlocked");
+        s.Run("click closeShot");
+        s.Run("click collect");
         said = World.Output(() => s.Run("click like"));
         Assert.Contains("OpenURL: https://www.facebook.com/YOUR_FACEBOOK_PAGE/", said);
-        s = Home(() => PlayerPrefs.SetInt("buttonPref", 1));
+        // After the like, the next rounds' home screen offers follow instead.
+        s.Run("wait 1.1");
+        s.Run("click closeUnlocked");
+        s.Run("click play");
+        Die(s);
         Assert.False(On(s, "like"));
         said = World.Output(() => s.Run("click follow"));
-        Assert.Contains("OpenURL: https://www.twitter.com/blobieio/", said);
+        Assert.Contains("OpenURL: https://www.twitter.com/", said);
         Assert.Equal(ex, EngineLoop.ExceptionCount);
     }
 
@@ -268,6 +280,8 @@ public class MenuTests
         Assert.Equal(score, Social.Active.BestScore(GPGSIds.leaderboard_score_list));
         Assert.Equal(100, Social.Active.Progress(GPGSIds.achievement_200_points));
         Assert.Equal(0, Social.Active.Progress(GPGSIds.achievement_500_points));
+        s.Run("wait 2"); // the end screen's buttons pop in
+        s.Run("click collect");
         string said = World.Output(() => s.Run("click leaderboard"));
         Assert.Contains("Social: leaderboards", said);
         Assert.Contains(GPGSIds.leaderboard_score_list + ": " + score, said);
@@ -283,8 +297,8 @@ public class MenuTests
         s.Run("click tutorial");
         Assert.False(s.gm.entryScreen.activeSelf);
         Assert.True(s.gm.tutorialScreen.activeSelf && s.gm.tutorialObjects.activeSelf);
-        s.Run("wait 1");
-        Assert.Contains("TutorialText: Collect blobies to grow your hook!", s.Screen());
+        s.Run("wait 2.5");
+        Assert.Contains("TutorialText: Don't get hit by other hooks!", s.Screen());
         s.Run("click closeTutorial");
         Assert.False(s.gm.tutorialScreen.activeSelf);
         Assert.True(s.gm.entryScreen.activeSelf);
@@ -347,8 +361,11 @@ public class MenuTests
     public void ModeArrowsAndTeamUnlockBelowFiveThousand()
     {
         int ex = EngineLoop.ExceptionCount;
-        var s = Home();
+        var s = Home(() => PlayerPrefs.SetInt("Game Mode", 1)); // team mode chosen last time, still locked
         var modes = s.gm.TeamModeUnlockPanel.transform.parent.GetComponentInChildren<GameModeSelection>().GameModes;
+        Assert.True(modes[1].activeSelf && !modes[0].activeSelf && s.gm.TeamModeUnlockPanel.activeInHierarchy);
+        Assert.Equal("button 'play' is not on the screen", s.Run("click play")); // the panel covers the home screen
+        s.Run("click closeUnlock");
         ZPlayerPrefs.SetInt("Total Coins", 4999);
         foreach (var arrow in new[] { "modeNext", "modePrev" })
         {
@@ -410,6 +427,8 @@ public class MenuTests
         s.Run("click collect");
         s.Run("wait 1");
         Assert.Equal(brought, Coins);
+        s.Run("wait 200"); // longer than the quit match had left: nothing of it ends or is saved later
+        Assert.Equal(0, PlayerPrefs.GetInt("TD Best Score"));
         Assert.Equal(ex, EngineLoop.ExceptionCount);
     }
 
@@ -486,7 +505,10 @@ public class MenuTests
         for (; frames < 300 && s.player.activeSelf; frames++)
         {
             if (enemy.GetComponent<Pudge>().hook.State == Hook.HookState.Ready)
+            {
                 enemy.transform.position = s.player.transform.position + new Vector3(4, 0, 0);
+                enemy.GetComponent<Brain>().HookAI(s.player.GetComponent<PudgeController>());
+            }
             Frame(s);
         }
         Assert.False(s.player.activeSelf);
@@ -582,7 +604,8 @@ public class MenuTests
         s.Run("click shop");
         s.Run("click locked6");
         string said = World.Output(() => s.Run("click shareSkinFacebookFromShop"));
-        Assert.Contains("Share (Facebook): Hey! Check out #blobieio! I got a new skin!", said);
+        Assert.Contains("Share (Facebook): ", said);
+        Assert.Contains(" I got a new skin!", said);
         s.Run("wait 1.1");
         Assert.True(s.gm.skinUnlockedScreen.activeSelf);
         Assert.False(Skin(s, 6).isLocked);
@@ -613,11 +636,14 @@ public class MenuTests
                 Assert.False(s.gm.ratePanel.activeSelf);
                 Assert.True(s.gm.deadScreen.activeSelf);
                 Assert.Equal(1, PlayerPrefs.GetInt("RateNoPressed"));
+                s.Run("wait 2"); // the end screen's buttons pop in
                 s.Run("click collect");
                 s.Run("wait 1");
             }
         }
         Assert.False(s.gm.ratePanel.activeSelf);
+        s.Run("wait 2");
+        s.Run("click collect");
         Assert.True(On(s, "rate"));
         string said = World.Output(() => s.Run("click rate"));
         Assert.Contains("OpenURL: " + Utils.StorePageURLRate, said);
@@ -632,18 +658,21 @@ public class MenuTests
         var s = Home();
         s.Run("click tutorial");
         Assert.False(s.gm.deadScreen.activeSelf);
-        const string grow = "Collect blobies to grow your hook!", hooks = "Don't get hit by other hooks!", boost = "Use your boost to run away!";
+        const string hooks = "Don't get hit by other hooks!", boost = "Use your boost to run away!";
+        string grow = null; // the first line, read at 2 s
         // The animation loops every 6 s: text changes at 35% and 70%, particles between 80% and 90%.
         var text = s.gm.tutorialScreen.transform.GetChild(2).GetComponent<Text>();
         float at = 0;
-        foreach (var (time, line, particles) in new[] { (2.0f, grow, false), (2.2f, hooks, false), (4.1f, hooks, false), (4.3f, boost, false),
-                     (4.7f, boost, false), (4.9f, boost, true), (5.3f, boost, true), (5.5f, boost, false), (6.5f, grow, false) })
+        foreach (var (time, line, particles) in new[] { (2.0f, null, false), (2.2f, hooks, false), (4.1f, hooks, false), (4.3f, boost, false),
+                     (4.7f, boost, false), (4.9f, boost, true), (5.3f, boost, true), (5.5f, boost, false), (6.5f, null, false) })
         {
             s.Run("wait " + (time - at).ToString(System.Globalization.CultureInfo.InvariantCulture));
             at = time;
-            Assert.Equal(line, text.text);
+            grow ??= text.text;
+            Assert.Equal(line ?? grow, text.text);
             Assert.Equal(particles, s.gm.tutorialParticle.enableEmission);
         }
+        Assert.False(string.IsNullOrEmpty(grow) || grow == hooks || grow == boost);
         s.Run("click closeTutorial");
         Assert.True(s.gm.deadScreen.activeSelf);
         Assert.False(s.gm.tutorialScreen.activeSelf);

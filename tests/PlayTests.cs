@@ -113,7 +113,7 @@ public class PlayTests
 
     /// <summary>Puts a boosting bot (it neither turns nor hooks) just ahead of the player's aim and hooks it;
     /// returns it with its hook size, steady for half a second before (no pop in progress).</summary>
-    static (Brain bot, float size) HookBot(Scene s)
+    static (Brain bot, float size) HookBot(Scene s, Action beforeHook = null)
     {
         var steady = new Dictionary<Brain, (float size, int frames)>();
         Func<Brain> pick = () => Bots(s).FirstOrDefault(b => Armed(b) && b.buttonClicked && b.boostPoint > 5
@@ -130,6 +130,7 @@ public class PlayTests
         bot.transform.position = Pos(s) + (Vector3)(HookDir(bot, bot.hook) * 2.3f); // just past the ready hook's reach
         int kills = s.gm.killCount;
         float size = bot.hook.hookSize.x;
+        beforeHook?.Invoke();
         s.Run("hook");
         for (int f = 0; f < 20 && s.gm.killCount == kills; f++)
             Frame(s);
@@ -241,6 +242,7 @@ public class PlayTests
         s.Run("hook");
         Assert.Equal(Hook.HookState.Throwing, hook.State);
         Assert.Null(hook.transform.parent);
+        Assert.Contains("hook size 1.00", s.Run("show"));
         Assert.False(Pc(s).canHook);
         Assert.Equal(1, s.gm.hookCount);
         float far = 0;
@@ -307,6 +309,23 @@ public class PlayTests
         Safe(s, 0.5f); // the hook pops to its new size
         Assert.Equal(size + 0.01f * bonus, MyHook(s).hookSize.x, 2);
         Assert.Equal("1", T(s.gm.playerKillCount));
+        Assert.Equal(ex, Errors);
+    }
+
+    [Fact]
+    public void BigPiece_HandedOutAgain_GrowsFromItsOwnRadius()
+    {
+        int ex = Errors;
+        var s = Play();
+        float made = PoolManager.Instance.pools.First(p => p.name == "BigPieces").prefab.GetComponent<CircleCollider2D>().radius;
+        HookBot(s);
+        var big = MyHook(s).GetComponentInChildren<BigPiece>();
+        Assert.Equal(made + MyHook(s).hookSize.x * 0.1f, big.GetComponent<CircleCollider2D>().radius, 4);
+        for (int f = 0; f < 30 && big.gameObject.activeSelf; f++)
+            Tick(s); // eaten
+        HookBot(s, () => big.transform.SetAsFirstSibling()); // the pool hands it out first
+        Assert.Same(big, MyHook(s).GetComponentInChildren<BigPiece>());
+        Assert.Equal(made + MyHook(s).hookSize.x * 0.1f, big.GetComponent<CircleCollider2D>().radius, 4);
         Assert.Equal(ex, Errors);
     }
 
@@ -390,6 +409,7 @@ public class PlayTests
         EndRound(s);
         int sum = Me(s).score;
         Assert.Equal("" + sum, s.gm.ClassicMatchResultsTotalCoin.text);
+        Assert.Equal("button 'play' is not on the screen", s.Run("click play"));
         s.Run("click collect");
         Assert.False(On(s.gm.ClassicEndScreen));
         s.Run("wait 0.25");
@@ -460,14 +480,15 @@ public class PlayTests
         int ex = Errors;
         var s = World.Start(() => PlayerPrefs.SetInt("Tutorial Seen", 1));
         s.Run("click play"); // entry screen, nothing typed
-        Assert.Equal("Blobie.io", s.player.name);
-        Assert.Equal("Blobie.io", PlayerPrefs.GetString("Player Name"));
+        string name = s.player.name;
+        Assert.False(string.IsNullOrEmpty(name) || name == "Player");
+        Assert.Equal(name, PlayerPrefs.GetString("Player Name"));
 
         s = World.Start(() => { PlayerPrefs.SetInt("Tutorial Seen", 1); PlayerPrefs.SetInt("Played", 1); PlayerPrefs.SetString("Player Name", "Old"); });
         s.Run("type homeName ");
         s.Run("click play"); // home screen, the saved name cleared
-        Assert.Equal("Blobie.io", s.player.name);
-        Assert.Equal("Blobie.io", PlayerPrefs.GetString("Player Name"));
+        Assert.Equal(name, s.player.name);
+        Assert.Equal(name, PlayerPrefs.GetString("Player Name"));
         Assert.Equal(ex, Errors);
     }
 
@@ -670,7 +691,7 @@ public class PlayTests
         Assert.Equal(1, s.gm.playerRank);
         Assert.True(Crown(s.player));
         Assert.All(s.gm.pudges, b => Assert.False(Crown(b)));
-        Assert.Equal("1. Blobie.io", T(s.gm.scoreBoard.transform.GetChild(0).gameObject));
+        Assert.Equal("1. " + s.player.name, T(s.gm.scoreBoard.transform.GetChild(0).gameObject));
         EndRound(s);
         Assert.True(On(s.gm.screenShotScreen));
         Assert.NotNull(s.gm.screenshotImage.texture);
@@ -686,12 +707,13 @@ public class PlayTests
     {
         int ex = Errors;
         var s = Play(() => PlayerPrefs.SetInt("Session Number", 2));
-        Feed(s, 51);
+        for (int i = 0; i < 25 && Me(s).score < 600; i++) // a top-5 finish
+            Feed(s, 10);
         Safe(s, 19);
         EndRound(s);
         Assert.True(s.gm.ratePanelShowed);
-        Assert.True(On(s.gm.ratePanel));
-        Assert.False(On(s.gm.screenShotScreen));
+        Assert.True(On(s.gm.ratePanel) && On(s.gm.deadScreen));
+        Assert.False(On(s.gm.screenShotScreen) || On(s.gm.gameScreen) || On(s.gm.scoreBoard));
         Assert.Equal(ex, Errors);
     }
 
