@@ -56,6 +56,7 @@ public class GameManager : MonoBehaviour
     public int playCount = 0;
     public int totalCoins;
     float backPressedTimer = 2.1f;
+    Coroutine animationRoutine;
     public float timer = 0, advTimer = 0, dieTime;
     public Hook hook;
     public GameObject Cameraobject;
@@ -652,7 +653,7 @@ public class GameManager : MonoBehaviour
         {
             if (leprechaunSkin.GetComponent<SkinController>().isLocked)
             {
-                skinImage1.texture = batSkin.transform.GetChild(1).GetComponent<Image>().sprite.texture;
+                skinImage1.texture = leprechaunSkin.transform.GetChild(1).GetComponent<Image>().sprite.texture;
                 leprechaunSkin.GetComponent<SkinController>().isLocked = false;
             }
         }
@@ -692,7 +693,7 @@ public class GameManager : MonoBehaviour
         {
             if (bearSkin.GetComponent<SkinController>().isLocked)
             {
-                skinImage1.texture = beaverSkin.transform.GetChild(1).GetComponent<Image>().sprite.texture;
+                skinImage1.texture = bearSkin.transform.GetChild(1).GetComponent<Image>().sprite.texture;
                 bearSkin.GetComponent<SkinController>().isLocked = false;
             }
         }
@@ -700,7 +701,7 @@ public class GameManager : MonoBehaviour
         {
             if (cowboySkin.GetComponent<SkinController>().isLocked)
             {
-                skinImage1.texture = beaverSkin.transform.GetChild(1).GetComponent<Image>().sprite.texture;
+                skinImage1.texture = cowboySkin.transform.GetChild(1).GetComponent<Image>().sprite.texture;
                 cowboySkin.GetComponent<SkinController>().isLocked = false;
             }
         }
@@ -708,7 +709,7 @@ public class GameManager : MonoBehaviour
         {
             if (ladybugSkin.GetComponent<SkinController>().isLocked)
             {
-                skinImage1.texture = beaverSkin.transform.GetChild(1).GetComponent<Image>().sprite.texture;
+                skinImage1.texture = ladybugSkin.transform.GetChild(1).GetComponent<Image>().sprite.texture;
                 ladybugSkin.GetComponent<SkinController>().isLocked = false;
             }
         }
@@ -716,7 +717,7 @@ public class GameManager : MonoBehaviour
         {
             if (falloutSkin.GetComponent<SkinController>().isLocked)
             {
-                skinImage1.texture = beaverSkin.transform.GetChild(1).GetComponent<Image>().sprite.texture;
+                skinImage1.texture = falloutSkin.transform.GetChild(1).GetComponent<Image>().sprite.texture;
                 falloutSkin.GetComponent<SkinController>().isLocked = false;
             }
         }
@@ -725,7 +726,7 @@ public class GameManager : MonoBehaviour
         {
             if (pirateSkin.GetComponent<SkinController>().isLocked)
             {
-                skinImage1.texture = beaverSkin.transform.GetChild(1).GetComponent<Image>().sprite.texture;
+                skinImage1.texture = pirateSkin.transform.GetChild(1).GetComponent<Image>().sprite.texture;
                 pirateSkin.GetComponent<SkinController>().isLocked = false;
             }
         }
@@ -975,7 +976,7 @@ public class GameManager : MonoBehaviour
 
                 }
                 int randomNumber;
-                if (UnityEngine.Random.Range(0, 1) < 0.2f)
+                if (UnityEngine.Random.Range(0f, 1f) < 0.2f)
                 {
                     randomNumber = UnityEngine.Random.Range(0, 1);
                     pudges[i].GetComponent<Pudge>().score = 0;
@@ -1170,7 +1171,7 @@ public class GameManager : MonoBehaviour
                 tutorialObjects.SetActive(true);
                 endTime = tutorialAnimation.state.GetCurrent(0).EndTime;
                 tutorialAnimation.state.GetCurrent(0).time = 0;
-                StartCoroutine(AnimationRoutine());
+                animationRoutine = StartCoroutine(AnimationRoutine());
             }
             else
             {
@@ -1266,7 +1267,7 @@ public class GameManager : MonoBehaviour
                 tutorialObjects.SetActive(true);
                 endTime = tutorialAnimation.state.GetCurrent(0).EndTime;
                 tutorialAnimation.state.GetCurrent(0).time = 0;
-                StartCoroutine(AnimationRoutine());
+                animationRoutine = StartCoroutine(AnimationRoutine());
             }
             else
             {
@@ -1384,7 +1385,7 @@ public class GameManager : MonoBehaviour
             tutorialObjects.SetActive(true);
             endTime = tutorialAnimation.state.GetCurrent(0).EndTime;
             tutorialAnimation.state.GetCurrent(0).time = 0;
-            StartCoroutine(AnimationRoutine());
+            animationRoutine = StartCoroutine(AnimationRoutine());
         }
         else
         {
@@ -2156,7 +2157,6 @@ public class GameManager : MonoBehaviour
 
         CalculateCoins(gameMode);
 
-        setKillAchievements();
         getLikeButtons();
         deadSceneFlag = true;
         // The screenshot is taken before any end screen opens, and only for a classic top-five
@@ -2345,6 +2345,7 @@ public class GameManager : MonoBehaviour
         }
         bestKill.GetComponent<Text>().text = "" + PlayerPrefs.GetInt("Best Kill");
         bestPlayerScore.GetComponent<Text>().text = "" + PlayerPrefs.GetInt("Best Score");
+        setKillAchievements();
         // Bots and coin bots are reactivated so that the background arena keeps running behind the
         // dead screen.
         for (int i = 0; i < pudges.Count; i++)
@@ -2559,7 +2560,7 @@ public class GameManager : MonoBehaviour
         }
         endTime = tutorialAnimation.state.GetCurrent(0).EndTime;
         tutorialAnimation.state.GetCurrent(0).time = 0;
-        StartCoroutine(AnimationRoutine());
+        animationRoutine = StartCoroutine(AnimationRoutine());
 
     }
 
@@ -2754,7 +2755,7 @@ public class GameManager : MonoBehaviour
 
     public void CloseTutorial()
     {
-        StopCoroutine(AnimationRoutine());
+        StopCoroutine(animationRoutine);
         PlayerPrefs.SetInt("Tutorial Seen", 1);
         tutorialScreen.SetActive(false);
         if (tutorialMode == (int)GameConstants.TutorialMode.IN_GAME)

@@ -49,12 +49,12 @@ public class GameModeSelection : MonoBehaviour {
     }
 
     /// <summary>
-    /// Only entry 1 is hidden here, so the list needs at least two entries.
+    /// Hides the current entry and shows entry 0.
     /// </summary>
     public void setToZero()
     {
+        GameModes[currGameMode].SetActive(false);
         currGameMode = 0;
-        GameModes[1].SetActive(false);
         GameModes[0].SetActive(true);
         GameManager.Instance.setGameMode(0);
     }

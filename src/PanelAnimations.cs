@@ -42,8 +42,8 @@ public class PanelAnimations : MonoBehaviour {
         GameAnalytics.NewDesignEvent("UI_Double_Coin");
         ps.gameObject.SetActive(false);
         ps.gameObject.SetActive(true);
-        ps.gameObject.SetActive(false);
-        ps.gameObject.SetActive(true);
+        ps2.gameObject.SetActive(false);
+        ps2.gameObject.SetActive(true);
     }
     /// <summary>
     /// Panels appear 0.5 s apart after a 0.5 s delay, so the exit choice shows at 1.5 s here and at

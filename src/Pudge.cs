@@ -328,7 +328,7 @@ public class Pudge : MonoBehaviour
         SpriteRenderer[] spriteRenderers = GetComponentsInChildren<SpriteRenderer>();
         for (int i = 0; i < spriteRenderers.Length; i++)
         {
-            if ((spriteRenderers[i].name != "Stroke") || (spriteRenderers[i].name != "1stPlace") || (spriteRenderers[i].name.Contains("Skin")))
+            if ((spriteRenderers[i].name != "Stroke") && (spriteRenderers[i].name != "1stPlace") || (spriteRenderers[i].name.Contains("Skin")))
                 spriteRenderers[i].color = teamColor;
         }
 
@@ -402,7 +402,7 @@ public class Pudge : MonoBehaviour
         SpriteRenderer[] spriteRenderers = GetComponentsInChildren<SpriteRenderer>();
         for (int i = 0; i < spriteRenderers.Length; i++)
         {
-            if ((spriteRenderers[i].name != "Stroke") || (spriteRenderers[i].name != "1stPlace") || (spriteRenderers[i].name.Contains("Skin")))
+            if ((spriteRenderers[i].name != "Stroke") && (spriteRenderers[i].name != "1stPlace") || (spriteRenderers[i].name.Contains("Skin")))
                 spriteRenderers[i].color = teamColor;
         }
 
@@ -859,13 +859,13 @@ public class Pudge : MonoBehaviour
                         if (Random.value <= 0.15f && newPudgeBrain.difficulty != Brain.Difficulty.Easy)
                         {
                             newPudgeBrain.hook.hookSize = bigVector;
-                            score = (int)(newPudgeBrain.hook.hookSize.x * 100);
+                            newPudge.GetComponent<Pudge>().score = (int)(newPudgeBrain.hook.hookSize.x * 100);
                         }
                         else
                         {
                             randomScale = Random.Range(1f, 5f);
                             newPudgeBrain.hook.hookSize = new Vector3(randomScale, randomScale, randomScale);
-                            score = (int)(newPudgeBrain.hook.hookSize.x * 100);
+                            newPudge.GetComponent<Pudge>().score = (int)(newPudgeBrain.hook.hookSize.x * 100);
                         }
                     }
                     // A pulled body is parented as the last child of the pulling hook, as done
@@ -907,13 +907,13 @@ public class Pudge : MonoBehaviour
                     if (Random.value <= 0.15f && newPudgeBrain.difficulty != Brain.Difficulty.Easy)
                     {
                         newPudgeBrain.hook.hookSize = bigVector;
-                        score = (int)(newPudgeBrain.hook.hookSize.x * 100);
+                        newPudge.GetComponent<Pudge>().score = (int)(newPudgeBrain.hook.hookSize.x * 100);
                     }
                     else
                     {
                         randomScale = Random.Range(1f, 5f);
                         newPudgeBrain.hook.hookSize = new Vector3(randomScale, randomScale, randomScale);
-                        score = (int)(newPudgeBrain.hook.hookSize.x * 100);
+                        newPudge.GetComponent<Pudge>().score = (int)(newPudgeBrain.hook.hookSize.x * 100);
                     }
                 }
             }

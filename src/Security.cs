@@ -5,7 +5,7 @@ using System.Security.Cryptography;
  
 public class Security
 {
-    private static readonly string secret = "PLACEHOLDER_SECRET_KEY_32_BYTES_"; 
+    private static string secret => Environment.GetEnvironmentVariable("SECURITY_KEY") ?? "PLACEHOLDER_SECRET_KEY_32_BYTES_"; 
 
     #region VARIABLES
     public Security()

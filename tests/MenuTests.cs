@@ -106,6 +106,7 @@ public class MenuTests
         ZPlayerPrefs.SetInt("Total Coins", 5000);
         s.Run("click modeNext");
         Assert.Equal(1, s.gm.gameMode);
+        Assert.All(s.gm.pudges, b => Assert.InRange(b.GetComponent<Pudge>().score, 100, 300)); // this time the bots start bigger
         Assert.True(s.gm.TeamModeUnlockPanel.activeInHierarchy);
         Assert.False(s.gm.NotEnoughCoins.activeSelf);
         Assert.True(On(s, "unlockTeam"));
@@ -124,8 +125,8 @@ public class MenuTests
     public void Job12_PlayTeamDeathmatch()
     {
         int ex = EngineLoop.ExceptionCount;
-        var (s, blue, blueScore, redScore) = PlayTeamMatchToEnd(2);
-        // Seed 2: the player's team wins.
+        var (s, blue, blueScore, redScore) = PlayTeamMatchToEnd(4);
+        // Seed 4: the player's team wins.
         Assert.True(blue ? blueScore > redScore : redScore > blueScore);
         Assert.Equal("500", s.gm.TDTeamReward.text);
         Assert.Equal(blue, s.gm.TDCrown.transform.GetChild(0).gameObject.activeSelf);
@@ -327,6 +328,15 @@ public class MenuTests
         Assert.NotEqual("Total Coins 12345", cipher);
         Assert.Equal(Convert.ToBase64String(Security.EncryptStringAESToBytes("Total Coins 12345")), cipher);
         Assert.Equal("Total Coins 12345", Security.DecryptStringAES(cipher));
+        // A key set in SECURITY_KEY takes the built-in key's place.
+        const string key = "0123456789abcdef0123456789ABCDEF";
+        Environment.SetEnvironmentVariable("SECURITY_KEY", key);
+        try
+        {
+            Assert.Equal(Security.EncryptStringAES("Total Coins 12345", key), Security.EncryptStringAES("Total Coins 12345"));
+            Assert.Equal("keyError", Security.DecryptStringAES(cipher));
+        }
+        finally { Environment.SetEnvironmentVariable("SECURITY_KEY", null); }
     }
 
     [Fact]
@@ -436,7 +446,7 @@ public class MenuTests
     public void TeamSidesAndLeaderBarOnTop()
     {
         int ex = EngineLoop.ExceptionCount;
-        var s = Team(3);
+        var s = Team(4);
         s.Run("click play");
         s.Run("wait 0.1");
         Assert.All(s.gm.pudges, b => Assert.Equal(b.transform.GetSiblingIndex() < 20, Blue(s, b)));
@@ -472,9 +482,9 @@ public class MenuTests
     {
         int ex = EngineLoop.ExceptionCount;
         var bands = new System.Collections.Generic.HashSet<int>();
-        foreach (var homeWait in new[] { 0, 36, 43, 50 })
+        foreach (var homeWait in new[] { 0, 35, 40, 46 })
         {
-            var s = Team(1);
+            var s = Team(14); // the bots start small
             // Bots keep playing behind the home screen, so the team totals grow until Play.
             s.Run("wait " + homeWait);
             s.Run("click play");

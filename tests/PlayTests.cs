@@ -113,7 +113,7 @@ public class PlayTests
 
     /// <summary>Puts a boosting bot (it neither turns nor hooks) just ahead of the player's aim and hooks it;
     /// returns it with its hook size, steady for half a second before (no pop in progress).</summary>
-    static (Brain bot, float size) HookBot(Scene s, Action beforeHook = null)
+    static (Brain bot, float size) HookBot(Scene s, Action<Brain> beforeHook = null)
     {
         var steady = new Dictionary<Brain, (float size, int frames)>();
         Func<Brain> pick = () => Bots(s).FirstOrDefault(b => Armed(b) && b.buttonClicked && b.boostPoint > 5
@@ -130,12 +130,21 @@ public class PlayTests
         bot.transform.position = Pos(s) + (Vector3)(HookDir(bot, bot.hook) * 2.3f); // just past the ready hook's reach
         int kills = s.gm.killCount;
         float size = bot.hook.hookSize.x;
-        beforeHook?.Invoke();
+        beforeHook?.Invoke(bot);
         s.Run("hook");
         for (int f = 0; f < 20 && s.gm.killCount == kills; f++)
             Frame(s);
         Assert.Equal(kills + 1, s.gm.killCount);
         return (bot, size);
+    }
+
+    /// <summary>Takes an active bot (none of `but`) out of play as the pool's first object, so that the next spawn hands it out.</summary>
+    static GameObject OutOfPlay(Scene s, params GameObject[] but)
+    {
+        var other = s.gm.pudges.First(p => p.activeSelf && !but.Contains(p));
+        other.transform.SetAsFirstSibling();
+        PoolManager.Instance.Despawn(other);
+        return other;
     }
 
     [Fact]
@@ -309,6 +318,11 @@ public class PlayTests
         Safe(s, 0.5f); // the hook pops to its new size
         Assert.Equal(size + 0.01f * bonus, MyHook(s).hookSize.x, 2);
         Assert.Equal("1", T(s.gm.playerKillCount));
+        // With another bot out of play first in the pool, that one comes back: its score follows its hook.
+        GameObject other = null;
+        HookBot(s, b => other = OutOfPlay(s, b.gameObject));
+        Assert.True(other.activeSelf);
+        Assert.Equal((int)(other.GetComponent<Pudge>().hook.hookSize.x * 100), other.GetComponent<Pudge>().score);
         Assert.Equal(ex, Errors);
     }
 
@@ -323,7 +337,7 @@ public class PlayTests
         Assert.Equal(made + MyHook(s).hookSize.x * 0.1f, big.GetComponent<CircleCollider2D>().radius, 4);
         for (int f = 0; f < 30 && big.gameObject.activeSelf; f++)
             Tick(s); // eaten
-        HookBot(s, () => big.transform.SetAsFirstSibling()); // the pool hands it out first
+        HookBot(s, _ => big.transform.SetAsFirstSibling()); // the pool hands it out first
         Assert.Same(big, MyHook(s).GetComponentInChildren<BigPiece>());
         Assert.Equal(made + MyHook(s).hookSize.x * 0.1f, big.GetComponent<CircleCollider2D>().radius, 4);
         Assert.Equal(ex, Errors);
@@ -639,6 +653,13 @@ public class PlayTests
         Assert.True(Away(bot.transform.position, Pos(s)));
         Assert.Equal(pieces, Active("Pieces").Count(g => Far(g, at) < 0.5f)); // both burst
         Assert.Equal(0, s.gm.killCount);
+        // Two bots bump with another bot out of play first in the pool: that one comes back, its score following its hook.
+        var (a, b) = (Bots(s).First(Armed), Bots(s).Where(Armed).ElementAt(1));
+        var other = OutOfPlay(s, a.gameObject, b.gameObject);
+        a.transform.position = b.transform.position;
+        Frame(s);
+        Assert.True(other.activeSelf);
+        Assert.Equal((int)(other.GetComponent<Pudge>().hook.hookSize.x * 100), other.GetComponent<Pudge>().score);
         Assert.Equal(ex, Errors);
     }
 
@@ -741,20 +762,29 @@ public class PlayTests
     }
 
     [Fact]
-    public void BestKill_SavedAndReported_BestScoreKeptWhenNotBeaten()
+    public void BestKill_SavedAndReported_BestScoreKeptWhenNotBeaten_KillTotalUnlocksItsSkinAtOnce()
     {
         int ex = Errors;
-        var s = Play(() => PlayerPrefs.SetInt("Best Score", 900));
+        var s = Play(() => { PlayerPrefs.SetInt("Best Score", 900); PlayerPrefs.SetInt("Total Kill Count", 249); });
         HookBot(s);
         Safe(s, 1.5f);
         Assert.True(Me(s).score < 900);
-        string said = World.Output(() => EndRound(s));
+        string said = World.Output(() =>
+        {
+            Die(s);
+            for (int f = 0; f < 600 && PlayerPrefs.GetInt("Total Kill Count") < 250; f++)
+                Frame(s); // until the records are saved
+        });
+        // This round's kill took the total to 250: its skin unlocks with the records, not at some later check.
+        Assert.Equal(1, PlayerPrefs.GetInt("HundredKillAchievement"));
         Assert.Equal(1, PlayerPrefs.GetInt("Best Kill"));
         Assert.Equal(1, Social.Active.BestScore(GPGSIds.leaderboard_kill_list));
         Assert.Equal("1", T(s.gm.bestKill));
         Assert.Equal(900, PlayerPrefs.GetInt("Best Score"));
         Assert.Equal("900", T(s.gm.bestPlayerScore));
         Assert.DoesNotContain(GPGSIds.leaderboard_score_list, said);
+        s.Run("wait 0.5");
+        Assert.True(s.gm.skinUnlockedScreenKill.activeSelf);
         Assert.Equal(ex, Errors);
     }
 
