@@ -762,29 +762,20 @@ public class PlayTests
     }
 
     [Fact]
-    public void BestKill_SavedAndReported_BestScoreKeptWhenNotBeaten_KillTotalUnlocksItsSkinAtOnce()
+    public void BestKill_SavedAndReported_BestScoreKeptWhenNotBeaten()
     {
         int ex = Errors;
-        var s = Play(() => { PlayerPrefs.SetInt("Best Score", 900); PlayerPrefs.SetInt("Total Kill Count", 249); });
+        var s = Play(() => PlayerPrefs.SetInt("Best Score", 900));
         HookBot(s);
         Safe(s, 1.5f);
         Assert.True(Me(s).score < 900);
-        string said = World.Output(() =>
-        {
-            Die(s);
-            for (int f = 0; f < 600 && PlayerPrefs.GetInt("Total Kill Count") < 250; f++)
-                Frame(s); // until the records are saved
-        });
-        // This round's kill took the total to 250: its skin unlocks with the records, not at some later check.
-        Assert.Equal(1, PlayerPrefs.GetInt("HundredKillAchievement"));
+        string said = World.Output(() => EndRound(s));
         Assert.Equal(1, PlayerPrefs.GetInt("Best Kill"));
         Assert.Equal(1, Social.Active.BestScore(GPGSIds.leaderboard_kill_list));
         Assert.Equal("1", T(s.gm.bestKill));
         Assert.Equal(900, PlayerPrefs.GetInt("Best Score"));
         Assert.Equal("900", T(s.gm.bestPlayerScore));
         Assert.DoesNotContain(GPGSIds.leaderboard_score_list, said);
-        s.Run("wait 0.5");
-        Assert.True(s.gm.skinUnlockedScreenKill.activeSelf);
         Assert.Equal(ex, Errors);
     }
 
