@@ -1,5 +1,4 @@
-// Named values GameManager casts to int: the game modes (Pudge and PlayerController compare
-// gameMode with 0 and 1) and where CloseTutorial returns to.
+// Named values the scripts cast to int: the game modes and where the tutorial was opened from.
 public static class GameConstants
 {
     public enum GameModes

@@ -2550,11 +2550,11 @@ public class GameManager : MonoBehaviour
     {
         GameAnalytics.NewDesignEvent("UI_Button_tutorial");
         tutorialMode = mode;
-        if (mode == 0)
+        if (mode == (int)GameConstants.TutorialMode.IN_GAME)
         {
             entryScreen.SetActive(false);
         }
-        else if (mode == 1)
+        else if (mode == (int)GameConstants.TutorialMode.DEATH_SCREEN)
         {
             deadScreen.SetActive(false);
         }

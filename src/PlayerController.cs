@@ -57,7 +57,7 @@ public class PlayerController : PudgeController
         velocity = Vector2.zero;
         direction = Vector2.zero;
         // In game mode 0, hooking is off from spawn.
-        if (GameManager.Instance.gameMode == 0)
+        if (GameManager.Instance.gameMode == (int)GameConstants.GameModes.CLASSIC)
             canHook = false;
     }
 

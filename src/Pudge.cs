@@ -210,7 +210,7 @@ public class Pudge : MonoBehaviour
         if (playerController == null)
         {
             // normal
-            if (GameManager.Instance.gameMode == 0 && GetComponent<PlayerController>() == null)
+            if (GameManager.Instance.gameMode == (int)GameConstants.GameModes.CLASSIC && GetComponent<PlayerController>() == null)
             {
                 // Skins are chosen by position in the pool holder. Past index 19 there is a 70%
                 // chance of a random skin, and indices 0–19 map to the fixed skins below.
@@ -300,7 +300,7 @@ public class Pudge : MonoBehaviour
                 }
             }
 
-            if (GameManager.Instance.gameMode == 0)
+            if (GameManager.Instance.gameMode == (int)GameConstants.GameModes.CLASSIC)
             {
                 //if the pudge doesn't have skin, we are applying a random color
                 if (!isSkinEquipped)
@@ -315,7 +315,7 @@ public class Pudge : MonoBehaviour
                     teamColor = GameManager.Instance.skinColors[randomSkinNo - 1];
                 }
             }
-            else if (GameManager.Instance.gameMode == 1)
+            else if (GameManager.Instance.gameMode == (int)GameConstants.GameModes.TEAM_DEATHMATCH)
             {
                 GetComponent<PudgeController>().canHook = true;
                 hook.transform.parent = hook.GetOwner();
@@ -336,7 +336,7 @@ public class Pudge : MonoBehaviour
         // colour with a ready hook.
         reset();
 
-        if (GameManager.Instance.gameMode == 0)
+        if (GameManager.Instance.gameMode == (int)GameConstants.GameModes.CLASSIC)
         {
             // Awake runs before the first OnEnable and Start runs after it. On a pudge's first
             // enable, initialPudges is therefore true only when a PlayerController is attached.
@@ -375,7 +375,7 @@ public class Pudge : MonoBehaviour
         hook.State = Hook.HookState.Ready;
         if (playerController == null)
         {
-            if (GameManager.Instance.gameMode == 0)
+            if (GameManager.Instance.gameMode == (int)GameConstants.GameModes.CLASSIC)
             {
                 //if the pudge doesn't have skin, we are applying a random color
                 if (!isSkinEquipped)
@@ -389,7 +389,7 @@ public class Pudge : MonoBehaviour
                     teamColor = GameManager.Instance.skinColors[randomSkinNo - 1];
                 }
             }
-            else if (GameManager.Instance.gameMode == 1)
+            else if (GameManager.Instance.gameMode == (int)GameConstants.GameModes.TEAM_DEATHMATCH)
             {
                 GetComponent<PudgeController>().canHook = true;
                 hook.transform.parent = hook.GetOwner();
@@ -408,7 +408,7 @@ public class Pudge : MonoBehaviour
 
         reset();
 
-        if (GameManager.Instance.gameMode == 0)
+        if (GameManager.Instance.gameMode == (int)GameConstants.GameModes.CLASSIC)
         {
             if (initialPudges)
             {
@@ -489,7 +489,7 @@ public class Pudge : MonoBehaviour
             // the human's nearestPudge is still refreshed.
             if (GetComponent<PlayerController>() == null && nearestPudge.gameObject.activeInHierarchy)
             {
-                if (GameManager.Instance.gameMode == 0)
+                if (GameManager.Instance.gameMode == (int)GameConstants.GameModes.CLASSIC)
                 {
                     float rndm = Random.value;
 
@@ -528,7 +528,7 @@ public class Pudge : MonoBehaviour
                         }
                     }
                 }
-                else if (GameManager.Instance.gameMode == 1)
+                else if (GameManager.Instance.gameMode == (int)GameConstants.GameModes.TEAM_DEATHMATCH)
                 {
                     float rndm = Random.value;
                     // Team mode ignores teammates and uses a wider 12-unit square with a 10% / 90%
@@ -607,7 +607,7 @@ public class Pudge : MonoBehaviour
     /// </summary>
     private void FlashPlayer()
     {
-        if (GameManager.Instance.gameMode == 0)
+        if (GameManager.Instance.gameMode == (int)GameConstants.GameModes.CLASSIC)
         {
             SpriteRenderer[] renderers = GetComponentsInChildren<SpriteRenderer>();
             Color targetClr = Color.white;
@@ -811,7 +811,7 @@ public class Pudge : MonoBehaviour
     /// <param name="other"></param>
     private void OnTriggerEnter2D(Collider2D other)
     {
-        if (GameManager.Instance.gameMode == 0)
+        if (GameManager.Instance.gameMode == (int)GameConstants.GameModes.CLASSIC)
         {
             if (other.CompareTag("Hook"))
             {
@@ -977,7 +977,7 @@ public class Pudge : MonoBehaviour
                 PoolManager.Instance.Spawn("BoostPieces", GameManager.Instance.MIN_VECTOR, GameManager.Instance.MAX_VECTOR, Quaternion.identity);
             }
         }
-        else if (GameManager.Instance.gameMode == 1)
+        else if (GameManager.Instance.gameMode == (int)GameConstants.GameModes.TEAM_DEATHMATCH)
         {
             if (other.CompareTag("Hook"))
             {
