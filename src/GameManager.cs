@@ -1334,7 +1334,7 @@ public class GameManager : MonoBehaviour
                 // The leading team's bar is full length and the other bar is scaled by the ratio
                 // of scores. For example, blue 300 against red 600 gives 0.5. A zero leading score
                 // skips the update to avoid dividing by zero.
-                blueBar.transform.localScale = new Vector3((float)BlueTeamScore / (float)RedTeamScore, 1, 1);
+                blueBar.transform.localScale = new Vector3((float)BlueTeamScore / RedTeamScore, 1, 1);
                 redBarHolder.transform.position = tempVectorRed;
                 blueBarHolder.transform.position = tempVectorBlue;
             }
@@ -1344,7 +1344,7 @@ public class GameManager : MonoBehaviour
             if (BlueTeamScore != 0)
             {
                 blueBar.transform.localScale = Vector3.one;
-                redBar.transform.localScale = new Vector3((float)RedTeamScore / (float)BlueTeamScore, 1, 1);
+                redBar.transform.localScale = new Vector3((float)RedTeamScore / BlueTeamScore, 1, 1);
 
                 // The holders swap their saved positions so that the leading team's bar always
                 // sits in the top slot.
@@ -1953,7 +1953,7 @@ public class GameManager : MonoBehaviour
                     // In team mode, rows take their team's color instead of the player highlight.
                     if (player.GetComponent<Pudge>().teamColor == colorList[4])
                     {
-                        scoreBoard.transform.GetChild(k).GetComponent<Text>().color = new Color(22 / 255f, 17 / 255f, 188 / 255f, 1f); ;
+                        scoreBoard.transform.GetChild(k).GetComponent<Text>().color = new Color(22 / 255f, 17 / 255f, 188 / 255f, 1f);
                     }
                     else if (player.GetComponent<Pudge>().teamColor == colorList[0])
                     {
@@ -2228,7 +2228,7 @@ public class GameManager : MonoBehaviour
                 entryScreen.SetActive(false);
                 gameScreen.SetActive(false);
                 scoreBoard.SetActive(false);
-                PlayerPrefs.SetInt("Played", 1); ;
+                PlayerPrefs.SetInt("Played", 1);
                 deadScreen.SetActive(true);
                 Camera.main.GetComponent<tk2dCamera>().ZoomFactor = 0.74f;
             }
@@ -2319,7 +2319,7 @@ public class GameManager : MonoBehaviour
             else if (isAdvWatched == false && advUsed == true)
             {
                 startBiggerButton.gameObject.SetActive(false);
-                littlePlayButton.gameObject.SetActive(false); ;
+                littlePlayButton.gameObject.SetActive(false);
             }
         }
         // The lifetime kill total is updated before the kill achievements are checked again.

@@ -39,7 +39,7 @@ public class Piece : MonoBehaviour {
 	// Update is called once per frame
 	void Update ()
 	{
-		isVis = ((Renderer) sprt).isVisible;
+		isVis = sprt.isVisible;
 	    timer += Time.deltaTime;
 
         // Every 10 s, an off-screen explosion piece goes back to the pool. Ordinary pieces never
@@ -47,7 +47,7 @@ public class Piece : MonoBehaviour {
         if (timer > 10)
 		{
 			timer = 0;
-			if (!((Renderer)sprt).isVisible && fromExplosion)
+			if (!sprt.isVisible && fromExplosion)
 				PoolManager.Instance.Despawn(gameObject);
 		}
 	}
