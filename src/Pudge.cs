@@ -153,7 +153,7 @@ public class Pudge : MonoBehaviour
         transform.GetChild(0).GetChild(2).gameObject.SetActive(false);
         // Clearing the idle timer keeps a respawned player from shrinking right away.
         idleTimer = 0f;
-        hook.GetComponent<Hook>().State = Hook.HookState.Ready;
+        hook.State = Hook.HookState.Ready;
         if (GetComponent<PlayerController>() != null)
         {
             // Human player cases. With neither ad flag set, the pudge starts fresh. With both
@@ -815,10 +815,10 @@ public class Pudge : MonoBehaviour
         {
             if (other.CompareTag("Hook"))
             {
-                Hook temp = other.GetComponent<Hook>();
-                if (temp.GetOwner() != transform)
+                Hook otherHook = other.GetComponent<Hook>();
+                if (otherHook.GetOwner() != transform)
                 {
-                    temp.State = Hook.HookState.PullingPudge;
+                    otherHook.State = Hook.HookState.PullingPudge;
                     PoolManager.Instance.Despawn(gameObject);
                     // The hook can be detached while thrown. Putting it back under this pudge and
                     // on its position keeps the two together in the pool.
@@ -826,10 +826,10 @@ public class Pudge : MonoBehaviour
                     hook.transform.position = transform.position;
 
                     GameObject hooked = GameManager.Instance.divideIntoPieces(gameObject, other.gameObject);
-                    hooked.transform.SetParent(temp.transform);
+                    hooked.transform.SetParent(otherHook.transform);
                     // Larger hooks give the pulled body a wider circle, so hookSize 3 adds 0.3 to
                     // the radius.
-                    hooked.GetComponent<CircleCollider2D>().radius += temp.hookSize.x * 0.1f;
+                    hooked.GetComponent<CircleCollider2D>().radius += otherHook.hookSize.x * 0.1f;
                     if (GetComponent<PlayerController>() == null)
                     {
                         if (other.GetComponent<Hook>().GetOwner().GetComponent<PlayerController>() != null)
@@ -880,7 +880,6 @@ public class Pudge : MonoBehaviour
 
             else if (other.CompareTag("Pudge"))
             {
-                Pudge pudge = GetComponent<Pudge>();
                 PoolManager.Instance.Despawn(gameObject);
                 GameManager.Instance.pudgesDivided(gameObject, hook.gameObject);
 
@@ -981,37 +980,37 @@ public class Pudge : MonoBehaviour
         {
             if (other.CompareTag("Hook"))
             {
-                Hook temp = other.GetComponent<Hook>();
+                Hook otherHook = other.GetComponent<Hook>();
 
                 // Hooks from the same team are ignored. Kill credit goes to the hook owner's team:
                 // colorList[4] counts as blue, colorList[0] as red, and any other colour scores
                 // for neither.
-                if (temp.GetOwner() != transform && temp.GetOwner().GetComponent<Pudge>().teamColor != teamColor)
+                if (otherHook.GetOwner() != transform && otherHook.GetOwner().GetComponent<Pudge>().teamColor != teamColor)
                 {
-                    if (temp.GetOwner().GetComponent<Pudge>().teamColor == GameManager.Instance.colorList[4])
+                    if (otherHook.GetOwner().GetComponent<Pudge>().teamColor == GameManager.Instance.colorList[4])
                     {
                         GameManager.Instance.BlueTeamKills++;
-                        if (temp.GetOwner().GetComponent<Pudge>().playerController != null)
+                        if (otherHook.GetOwner().GetComponent<Pudge>().playerController != null)
                         {
                             GameManager.Instance.playerContributionKill += 1;
                         }
                     }
-                    else if (temp.GetOwner().GetComponent<Pudge>().teamColor == GameManager.Instance.colorList[0])
+                    else if (otherHook.GetOwner().GetComponent<Pudge>().teamColor == GameManager.Instance.colorList[0])
                     {
                         GameManager.Instance.RedTeamKills++;
-                        if (temp.GetOwner().GetComponent<Pudge>().playerController != null)
+                        if (otherHook.GetOwner().GetComponent<Pudge>().playerController != null)
                         {
                             GameManager.Instance.playerContributionKill += 1;
                         }
                     }
-                    temp.State = Hook.HookState.PullingPudge;
+                    otherHook.State = Hook.HookState.PullingPudge;
                     PoolManager.Instance.Despawn(gameObject);
                     hook.transform.SetParent(transform);
                     hook.transform.position = transform.position;
 
                     GameObject hooked = GameManager.Instance.divideIntoPieces(gameObject, other.gameObject);
-                    hooked.transform.SetParent(temp.transform);
-                    hooked.GetComponent<CircleCollider2D>().radius += temp.hookSize.x * 0.1f;
+                    hooked.transform.SetParent(otherHook.transform);
+                    hooked.GetComponent<CircleCollider2D>().radius += otherHook.hookSize.x * 0.1f;
                     if (GetComponent<PlayerController>() == null)
                     {
                         if (other.GetComponent<Hook>().GetOwner().GetComponent<PlayerController>() != null)
@@ -1030,7 +1029,7 @@ public class Pudge : MonoBehaviour
 
                         pos = new Vector3(x, y, 0);
 
-                        GameObject newPudge = PoolManager.Instance.Spawn("Pudges", pos, Quaternion.identity);
+                        PoolManager.Instance.Spawn("Pudges", pos, Quaternion.identity);
                     }
                     else
                     {
@@ -1047,7 +1046,6 @@ public class Pudge : MonoBehaviour
 
             else if (other.CompareTag("Pudge"))
             {
-                Pudge pudge = GetComponent<Pudge>();
                 PoolManager.Instance.Despawn(gameObject);
                 GameManager.Instance.pudgesDivided(gameObject, hook.gameObject);
 
@@ -1069,8 +1067,7 @@ public class Pudge : MonoBehaviour
 
                     pos = new Vector3(x, y, 0);
 
-                    GameObject newPudge = PoolManager.Instance.Spawn("Pudges", pos, Quaternion.identity);
-                    Brain newPudgeBrain = newPudge.GetComponent<Brain>();
+                    PoolManager.Instance.Spawn("Pudges", pos, Quaternion.identity);
                 }
                 else
                     GameManager.Instance.startGame(gameObject, false);
